@@ -4,10 +4,10 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using CEntities;
 using System.Linq.Expressions;
-using System.Data.Objects;
+using System.Data.Entity.Core.Objects;
 using IApplication.LuckyNumber;
-using System.Data.Objects.DataClasses;
-using System.Linq.Dynamic;
+using System.Data.Entity.Core.Objects.DataClasses;
+using System.Linq.Dynamic.Core;
 
 namespace LuckyNum
 {
