@@ -18,8 +18,7 @@ namespace LuckyNum
         public LuckyNumDAL()
         {
             context = new CDBEntities();
-            // Views are read-only here, so change tracking is turned off for them; the
-            // connection-string constructor leaves the default merge option.
+            // Views are read-only here, so change tracking is turned off for them.
             context.v_L_LuckyNum.MergeOption = MergeOption.NoTracking;
             context.v_L_LuckyNumConfig.MergeOption = MergeOption.NoTracking;
         }
@@ -27,6 +26,8 @@ namespace LuckyNum
         public LuckyNumDAL(string str)
         {
             context = new CDBEntities(str);
+            context.v_L_LuckyNum.MergeOption = MergeOption.NoTracking;
+            context.v_L_LuckyNumConfig.MergeOption = MergeOption.NoTracking;
         }
 
         private static string buildOrder(object sort, object dir)

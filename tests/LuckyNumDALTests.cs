@@ -92,8 +92,10 @@ public class LuckyNumDALTests
     {
         int id = Add(100);
         var update = new L_LuckyNumConfig { SubjectID = 11, ActionID = 12, BNumber = 13, ENumber = 14, StepSize = 15, Direction = 16, Mode = 17 };
-        Assert.True(NewDAL().updateLuckyNumConfig(id, update));
-        var read = NewDAL().getALuckyNumConfig(id);
+        var dal = NewDAL();
+        dal.getALuckyNumConfig(id);
+        Assert.True(dal.updateLuckyNumConfig(id, update));
+        var read = dal.getALuckyNumConfig(id);
         Assert.Equal(new[] { 11, 12, 13, 14, 15, 16, 17 },
             new[] { read.SubjectID, read.ActionID, read.BNumber, read.ENumber, read.StepSize, read.Direction, read.Mode });
     }
