@@ -4,7 +4,7 @@ using IApplication.LuckyNumber;
 using LuckyNum;
 
 ILuckyNumDAL dal = new LuckyNumDAL();
-var config = new L_LuckyNumConfig { SubjectID = 1, ActionID = 1, BNumber = 100, ENumber = 200, StepSize = 10 };
+var config = new L_LuckyNumConfig { SubjectID = 1, BNumber = 100, ENumber = 200, StepSize = 10 };
 dal.addLuckyNumConfig(config);
 int totalCount;
 foreach (var p in dal.getPaggingLuckyNumConfig(new PagingParams { Limit = 10, Sort = "ConfigID", Dir = "desc" }, out totalCount))

@@ -40,9 +40,9 @@ namespace CEntities
             v_L_LuckyNum = CreateObjectSet<v_L_LuckyNum>();
         }
 
-        public ObjectSet<L_LuckyNumConfig> L_LuckyNumConfig { get; private set; }
-        public ObjectSet<v_L_LuckyNumConfig> v_L_LuckyNumConfig { get; private set; }
-        public ObjectSet<v_L_LuckyNum> v_L_LuckyNum { get; private set; }
+        public ObjectSet<L_LuckyNumConfig> L_LuckyNumConfig { get; }
+        public ObjectSet<v_L_LuckyNumConfig> v_L_LuckyNumConfig { get; }
+        public ObjectSet<v_L_LuckyNum> v_L_LuckyNum { get; }
 
         public void AddToL_LuckyNumConfig(L_LuckyNumConfig luckyNumConfig)
         {

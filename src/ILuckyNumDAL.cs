@@ -15,4 +15,12 @@ namespace IApplication.LuckyNumber
         List<v_L_LuckyNum> getPaggingLuckyNum(int congfigID, PagingParams pgp, out int totalCount);
         List<v_L_LuckyNum> getAllLuckyNum(int congfigID, string sort, string dir);
     }
+
+    public class PagingParams
+    {
+        public int Start { get; set; }
+        public int Limit { get; set; }
+        public string Sort { get; set; }
+        public string Dir { get; set; }
+    }
 }

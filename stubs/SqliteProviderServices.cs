@@ -13,7 +13,7 @@ namespace Stubs
     public class SqliteProviderServices : DbProviderServices
     {
         private static readonly DbProviderServices inner =
-            (DbProviderServices)((IServiceProvider)SQLiteProviderFactory.Instance).GetService(typeof(DbProviderServices));
+            (DbProviderServices)SQLiteProviderFactory.Instance.GetService(typeof(DbProviderServices));
 
         protected override DbCommandDefinition CreateDbCommandDefinition(DbProviderManifest manifest, DbCommandTree commandTree)
         {
