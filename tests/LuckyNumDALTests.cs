@@ -37,7 +37,7 @@ public class LuckyNumDALTests
 
     private int Add(int bNumber, params int[] numbers)
     {
-        var config = new L_LuckyNumConfig { SubjectID = 1, ActionID = 2, BNumber = bNumber, ENumber = 9, StepSize = 5 };
+        var config = new L_LuckyNumConfig { BNumber = bNumber };
         Assert.True(NewDAL().addLuckyNumConfig(config));
         foreach (int number in numbers)
         {
@@ -129,5 +129,31 @@ public class LuckyNumDALTests
         var page = NewDAL().getPaggingLuckyNum(id, new PagingParams { Start = 1, Limit = 2, Sort = "Number", Dir = "desc" }, out totalCount);
         Assert.Equal(4, totalCount);
         Assert.Equal(new[] { 3, 2 }, page.Select(p => p.Number));
+    }
+
+    [Theory]
+    [InlineData("ConfigID;x", "")]
+    [InlineData(null, "")]
+    [InlineData("ConfigID", "up")]
+    public void RejectsABadOrderClause(string sort, string dir)
+    {
+        Assert.Throws<ArgumentException>(() => NewDAL().getAllLuckyNumConfig(sort, dir));
+        Assert.Throws<ArgumentException>(() => NewDAL().getAllLuckyNum(1, sort, dir));
+    }
+
+    [Fact]
+    public void UnknownConfigIDThrowsWithTheID()
+    {
+        var dal = NewDAL();
+        Action[] calls = { () => dal.getLuckyNumConfig(42), () => dal.getALuckyNumConfig(42), () => dal.updateLuckyNumConfig(42, null), () => dal.deleteLuckyNumConfig(42, true) };
+        Assert.All(calls, call => Assert.Contains("42", Assert.Throws<Exception>(call).Message));
+    }
+
+    [Fact]
+    public void UpdateKeepsConfigIDAndIsDel()
+    {
+        int id = Add(100);
+        NewDAL().updateLuckyNumConfig(id, new L_LuckyNumConfig { ConfigID = 42, IsDel = 1 });
+        Assert.Equal(id, NewDAL().getALuckyNumConfig(id).ConfigID);
     }
 }
