@@ -60,16 +60,14 @@ namespace LuckyNum
             // The total is counted before paging so the caller can size its pager; Skip needs an
             // ordered query, which the sort above supplies.
             totalCount = query.Count();
-            List<v_L_LuckyNumConfig> list = query.Skip(pgp.Start).Take(pgp.Limit).ToList();
-            return list;
+            return query.Skip(pgp.Start).Take(pgp.Limit).ToList();
         }
 
         public List<v_L_LuckyNumConfig> getAllLuckyNumConfig(string sort, string dir)
         {
             var query = from p in context.v_L_LuckyNumConfig.OrderBy(buildOrder(sort, dir))
                         select p;
-            List<v_L_LuckyNumConfig> list = query.ToList();
-            return list;
+            return query.ToList();
         }
 
         public List<v_L_LuckyNumConfig> getLuckyNumConfig(int configID)
@@ -81,8 +79,7 @@ namespace LuckyNum
             // catch to tell "missing" from "found".
             if (results.Count() > 0)
             {
-                List<v_L_LuckyNumConfig> list = results.ToList();
-                return list;
+                return results.ToList();
             }
             else
             {
@@ -111,7 +108,7 @@ namespace LuckyNum
 
 
             int result = context.SaveChanges();
-            return result > 0 ? true : false;
+            return result > 0;
 
 
         }
@@ -142,7 +139,7 @@ namespace LuckyNum
                 int result = context.SaveChanges();
                 // SaveChanges returns 0 when every copied value equals the stored one, so false
                 // can mean "nothing changed" as well as failure.
-                return result > 0 ? true : false;
+                return result > 0;
             }
             else
             {
@@ -170,7 +167,7 @@ namespace LuckyNum
                 }
 
                 int result = context.SaveChanges();
-                return result > 0 ? true : false;
+                return result > 0;
             }
             else
             {
@@ -190,8 +187,7 @@ namespace LuckyNum
                           select p;
             var query = results.OrderBy(buildOrder(pgp.Sort, pgp.Dir));
             totalCount = query.Count();
-            List<v_L_LuckyNum> list = query.Skip(pgp.Start).Take(pgp.Limit).ToList();
-            return list;
+            return query.Skip(pgp.Start).Take(pgp.Limit).ToList();
         }
 
         public List<v_L_LuckyNum> getAllLuckyNum(int congfigID, string sort, string dir)
@@ -200,8 +196,7 @@ namespace LuckyNum
                           where p.ConfigID == congfigID
                           select p;
             var query = results.OrderBy(buildOrder(sort, dir));
-            List<v_L_LuckyNum> list = query.ToList();
-            return list;
+            return query.ToList();
         }
 
 
