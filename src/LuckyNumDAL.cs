@@ -106,13 +106,9 @@ namespace LuckyNum
         {
             context.AddToL_LuckyNumConfig(addObj);
 
-
             int result = context.SaveChanges();
             return result > 0;
-
-
         }
-
 
         /// <summary>
         /// Only the listed columns are copied; ConfigID, IsDel and any other column keep their
@@ -134,8 +130,6 @@ namespace LuckyNum
                 temp.StepSize = updateObj.StepSize;
                 temp.SubjectID = updateObj.SubjectID;
 
-
-
                 int result = context.SaveChanges();
                 // SaveChanges returns 0 when every copied value equals the stored one, so false
                 // can mean "nothing changed" as well as failure.
@@ -146,7 +140,6 @@ namespace LuckyNum
                 throw new Exception("找不到此幸运号配置：" + configID);
             }
         }
-
 
         public bool deleteLuckyNumConfig(int configID, bool isLogic)
         {
@@ -181,7 +174,6 @@ namespace LuckyNum
         /// </summary>
         public List<v_L_LuckyNum> getPaggingLuckyNum(int congfigID, PagingParams pgp, out int totalCount)
         {
-
             var results = from p in context.v_L_LuckyNum
                           where p.ConfigID == congfigID
                           select p;
@@ -198,8 +190,5 @@ namespace LuckyNum
             var query = results.OrderBy(buildOrder(sort, dir));
             return query.ToList();
         }
-
-
-
     }
 }
