@@ -23,9 +23,9 @@ namespace LuckyNum
             context.v_L_LuckyNumConfig.MergeOption = MergeOption.NoTracking;
         }
 
-        public LuckyNumDAL(string str)
+        public LuckyNumDAL(string connectionString)
         {
-            context = new CDBEntities(str);
+            context = new CDBEntities(connectionString);
             context.v_L_LuckyNum.MergeOption = MergeOption.NoTracking;
             context.v_L_LuckyNumConfig.MergeOption = MergeOption.NoTracking;
         }
@@ -121,14 +121,14 @@ namespace LuckyNum
                           select p;
             if (results.Count() > 0)
             {
-                L_LuckyNumConfig temp = results.First();
-                temp.ActionID = updateObj.ActionID;
-                temp.BNumber = updateObj.BNumber;
-                temp.Direction = updateObj.Direction;
-                temp.ENumber = updateObj.ENumber;
-                temp.Mode = updateObj.Mode;
-                temp.StepSize = updateObj.StepSize;
-                temp.SubjectID = updateObj.SubjectID;
+                L_LuckyNumConfig config = results.First();
+                config.ActionID = updateObj.ActionID;
+                config.BNumber = updateObj.BNumber;
+                config.Direction = updateObj.Direction;
+                config.ENumber = updateObj.ENumber;
+                config.Mode = updateObj.Mode;
+                config.StepSize = updateObj.StepSize;
+                config.SubjectID = updateObj.SubjectID;
 
                 int result = context.SaveChanges();
                 // SaveChanges returns 0 when every copied value equals the stored one, so false
@@ -148,15 +148,15 @@ namespace LuckyNum
                           select p;
             if (results.Count() > 0)
             {
-                L_LuckyNumConfig temp = results.First();
+                L_LuckyNumConfig config = results.First();
                 // A soft delete only sets IsDel to 1 and keeps the row; a hard delete removes it.
                 if (isLogic)
                 {
-                    temp.IsDel = 1;
+                    config.IsDel = 1;
                 }
                 else
                 {
-                    context.DeleteObject(temp);
+                    context.DeleteObject(config);
                 }
 
                 int result = context.SaveChanges();
